@@ -1,0 +1,74 @@
+using System;
+using System.Diagnostics;
+
+namespace K3DCOMManageStop
+{
+    public partial class Program
+    {
+        static void Main(string[] args)
+        {
+            Console.WriteLine("K3DCOMManageStop start");
+            bool sErrInfo = false;
+            LogHelper.WriteLine("", "K3DCOMManageStop start");
+
+            try
+            {
+                try
+                {
+                    //调用结束进程方法
+                    LogHelper.WriteLine("", "K3DCOMManageStop KillProcess Begin");
+                    KillProcess();
+                    LogHelper.WriteLine("", "K3DCOMManageStop KillProcess End");
+                }
+                catch (Exception)
+                {
+                    LogHelper.WriteLine("", "K3DCOMManageStop KillProcess error");
+                }
+
+                //调用禁用方法
+                LogHelper.WriteLine("", "K3DCOMManageStop SetCOMPackageEnableAll Begin");
+                sErrInfo = SetCOMPackageEnableAll(false);
+                sErrInfo = SetCOMPackageEnableAll(false);
+                LogHelper.WriteLine("", "K3DCOMManageStop SetCOMPackageEnableAll End");
+            }
+            catch (Exception)
+            {
+                LogHelper.WriteLine("", "K3DCOMManageStop Error");
+            }
+
+            LogHelper.WriteLine("", "K3DCOMManageStop End");
+            Console.WriteLine("K3DCOMManageStop End");
+        }
+
+        /// <summary>
+        /// kill 进程
+        /// </summary>
+        /// <returns></returns>
+        private static bool KillProcess()
+        {
+            LogHelper.WriteLine("", "K3DCOMManageStop KillProcess  start !");
+            string[] processnameList = new string[] { "kdmain", "k3main", "kdmainnet", "k3mainnet", "kdactmgr" };
+            string processname = "";
+            for (int j = 0; j < processnameList.Length; j++)
+            {
+                processname = processnameList[j].ToString();
+                Process[] process = Process.GetProcessesByName(processname);
+                for (int i = 0; i < process.Length; i++)
+                {
+                    Process p = process[i];
+                    try
+                    {
+                        p.Kill();
+                        p.WaitForExit();
+                    }
+                    catch (Exception)
+                    {
+                        LogHelper.WriteLine("", "K3DCOMManageStop KillProcess  " + processname + " Error !");
+                    }
+                }
+            }
+            LogHelper.WriteLine("", "K3DCOMManageStop KillProcess  end !");
+            return true;
+        }
+    }
+}
