@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using COMAdmin;
 
 namespace K3DCOMManageStop
 {
@@ -68,6 +69,27 @@ namespace K3DCOMManageStop
                 }
             }
             LogHelper.WriteLine("", "K3DCOMManageStop KillProcess  end !");
+            return true;
+        }
+
+        /// <summary>
+        /// 启用或禁用所有 COM+ 包
+        /// </summary>
+        /// <param name="enable">true 启用，false 禁用</param>
+        /// <returns></returns>
+        private static bool SetCOMPackageEnableAll(bool enable)
+        {
+            LogHelper.WriteLine("", "K3DCOMManageStop SetCOMPackageEnableAll  start !");
+            COMAdminCatalog catalog = new COMAdminCatalog();
+            COMAdminCatalogCollection applications = (COMAdminCatalogCollection)catalog.GetCollection("Applications");
+            applications.Populate();
+            foreach (COMAdminCatalogObject application in applications)
+            {
+                application.set_Value("IsEnabled", enable);
+                LogHelper.WriteLine("", "K3DCOMManageStop SetCOMPackageEnableAll  " + application.Name + " " + enable + " !");
+            }
+            applications.SaveChanges();
+            LogHelper.WriteLine("", "K3DCOMManageStop SetCOMPackageEnableAll  end !");
             return true;
         }
     }
