@@ -38,10 +38,7 @@ namespace K3DCOMManageStop
 
         private static string GetFileName()
         {
-            string logFile = "";
-            logFile = System.Environment.CurrentDirectory + "\\Log_" + DateTime.Now.ToString("yyyyMMdd") + ".log";
-
-            return logFile;
+            return System.Environment.CurrentDirectory + "\\Log_" + DateTime.Now.ToString("yyyyMMdd") + ".log";
         }
     }
 }

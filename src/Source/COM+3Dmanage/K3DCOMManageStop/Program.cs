@@ -52,7 +52,7 @@ namespace K3DCOMManageStop
             string processname = "";
             for (int j = 0; j < processnameList.Length; j++)
             {
-                processname = processnameList[j].ToString();
+                processname = processnameList[j];
                 Process[] process = Process.GetProcessesByName(processname);
                 for (int i = 0; i < process.Length; i++)
                 {
