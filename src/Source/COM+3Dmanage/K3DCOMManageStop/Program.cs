@@ -9,7 +9,7 @@ namespace K3DCOMManageStop
         static void Main(string[] args)
         {
             Console.WriteLine("K3DCOMManageStop start");
-            bool sErrInfo = false;
+            bool isSuccess = false;
             LogHelper.WriteLine("", "K3DCOMManageStop start");
 
             try
@@ -28,8 +28,8 @@ namespace K3DCOMManageStop
 
                 //调用禁用方法
                 LogHelper.WriteLine("", "K3DCOMManageStop SetCOMPackageEnableAll Begin");
-                sErrInfo = SetCOMPackageEnableAll(false);
-                sErrInfo = SetCOMPackageEnableAll(false);
+                isSuccess = SetCOMPackageEnableAll(false);
+                isSuccess = SetCOMPackageEnableAll(false);
                 LogHelper.WriteLine("", "K3DCOMManageStop SetCOMPackageEnableAll End");
             }
             catch (Exception)
